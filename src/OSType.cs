@@ -1,3 +1,4 @@
+using System;
 using System.Management;
 
 namespace Org.Velvador.FileExtensions.ExtensionsInfo
@@ -36,5 +37,38 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo
         /// Another Windows OS
         /// </summary>
         UNKNOWN
+    }
+
+    /// <summary>
+    /// OS version support.
+    /// </summary>
+    public static class OSSupport
+    {
+        /// <summary>
+        /// OS type of the running system, by the Windows version numbers above.
+        /// </summary>
+        /// <returns>WINXP, VISTA or WIN7, else UNKNOWN</returns>
+        public static OSType GetOSType()
+        {
+            OperatingSystem os = Environment.OSVersion;
+
+            if (os.Platform == PlatformID.Win32NT)
+            {
+                if (os.Version.Major == 5 && (os.Version.Minor == 1 || os.Version.Minor == 2))
+                {
+                    return OSType.WINXP;
+                }
+                if (os.Version.Major == 6 && os.Version.Minor == 0)
+                {
+                    return OSType.VISTA;
+                }
+                if (os.Version.Major == 6 && os.Version.Minor == 1)
+                {
+                    return OSType.WIN7;
+                }
+            }
+
+            return OSType.UNKNOWN;
+        }
     }
 }
