@@ -14,7 +14,8 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo
         /// </summary>
         /// <param name="browserSupport">Web search</param>
         /// <param name="registryWorker">Explorer settings in registry</param>
-        public MainForm(IBrowserSupport browserSupport, IRegistryWorker registryWorker)
+        /// <param name="appUpdater">Update check, run once when the window opens</param>
+        public MainForm(IBrowserSupport browserSupport, IRegistryWorker registryWorker, IAppUpdater appUpdater)
         {
             Text = Resource.FileExtension_Title;
             ClientSize = new Size(320, 160);
@@ -53,7 +54,15 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo
             hiddenFileCheckBox.Checked = registryWorker.GetHiddenFileVisibility() == 1;
             hiddenFileCheckBox.CheckedChanged += (sender, e) => registryWorker.SetHiddenFilesVisibility(hiddenFileCheckBox.Checked);
 
-            Controls.AddRange(new Control[] { extensionTextBox, searchButton, webLinkLabel, fileExtCheckBox, hiddenFileCheckBox });
+            Button updateButton = new Button();
+            updateButton.Location = new Point(12, 124);
+            updateButton.AutoSize = true;
+            updateButton.Text = "Check for updates";
+            updateButton.Click += (sender, e) => appUpdater.GetNewServerAppVersion(true);
+
+            Controls.AddRange(new Control[] { extensionTextBox, searchButton, webLinkLabel, fileExtCheckBox, hiddenFileCheckBox, updateButton });
+
+            Shown += (sender, e) => appUpdater.GetNewServerAppVersion(false);
         }
     }
 }

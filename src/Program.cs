@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Windows.Forms;
 using Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo;
 
@@ -27,8 +28,10 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo
                 return;
             }
 
+            AppUpdater appUpdater = new AppUpdater(ConfigurationManager.AppSettings["UpdateUrl"], browserSupport);
+
             Application.EnableVisualStyles();
-            Application.Run(new MainForm(browserSupport, registryWorker));
+            Application.Run(new MainForm(browserSupport, registryWorker, appUpdater));
         }
     }
 }
