@@ -31,6 +31,11 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo
         /// </summary>
         private readonly BrowserSupport browserSupport;
 
+        /// <summary>
+        /// Creates the update check.
+        /// </summary>
+        /// <param name="updateUrl">URL of the update file - App.config's UpdateUrl</param>
+        /// <param name="browserSupport">Opens the download page</param>
         public AppUpdater(string updateUrl, BrowserSupport browserSupport)
         {
             this.updateUrl = updateUrl;
