@@ -26,14 +26,14 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.Tests
             // Mono keeps a key's values apart from those of the same key named with a trailing backslash
             // until they are saved, so the item is read under the name it is written with.
             Assert.Equal("Search File Extensions on file-extensions.org", DefaultValue(@"*\shell\FileExtension\"));
-            Assert.Equal(baseDirectory + AppDomain.CurrentDomain.FriendlyName + " \"%1\"", DefaultValue(@"*\shell\FileExtension\command"));
+            Assert.Equal("\"" + baseDirectory + AppDomain.CurrentDomain.FriendlyName + "\" \"%1\"", DefaultValue(@"*\shell\FileExtension\command"));
             foreach (string folder in new[] { "Directory", "LibraryFolder" })
             {
                 string shell = folder + @"\Background\shell\";
                 Assert.Equal("Show known file extensions", DefaultValue(shell + "Show/Hide Known File Extensions"));
-                Assert.Equal("cmd.exe /c start " + baseDirectory + "Toggle_Show_Hide_Known_Files_Extensions.vbs", DefaultValue(shell + @"Show/Hide Known File Extensions\command"));
+                Assert.Equal("cmd.exe /c start \"\" \"" + baseDirectory + "Toggle_Show_Hide_Known_Files_Extensions.vbs\"", DefaultValue(shell + @"Show/Hide Known File Extensions\command"));
                 Assert.Equal("Show hidden files", DefaultValue(shell + "Show/Hide Hidden Files"));
-                Assert.Equal("cmd.exe /c start " + baseDirectory + "Toggle_Show_Hide_Hidden_Files.vbs", DefaultValue(shell + @"Show/Hide Hidden Files\command"));
+                Assert.Equal("cmd.exe /c start \"\" \"" + baseDirectory + "Toggle_Show_Hide_Hidden_Files.vbs\"", DefaultValue(shell + @"Show/Hide Hidden Files\command"));
             }
             Assert.Equal("http://www.file-extensions.org/search/?directsearch2=true&searchtype=2&app=fe0&searchstring=%s&lang=fr", associations.GetValue("Application"));
         }

@@ -212,8 +212,8 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
                 {
                     StringBuilder commandRegStr = new StringBuilder();
                     // The command is the base directory plus the domain's friendly name, which is
-                    // usually the exe file name, followed by the quoted path of the clicked file.
-                    commandRegStr.AppendFormat(@"{0}{1} ""%1""", AppDomain.CurrentDomain.BaseDirectory, AppDomain.CurrentDomain.FriendlyName);
+                    // usually the exe file name, quoted, followed by the quoted path of the clicked file.
+                    commandRegStr.AppendFormat(@"""{0}{1}"" ""%1""", AppDomain.CurrentDomain.BaseDirectory, AppDomain.CurrentDomain.FriendlyName);
 
                     fileExtCommandRegistryKey.SetValue("", commandRegStr.ToString());
                 }
@@ -233,9 +233,9 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
                 if (fileExtDirHiddenFileCommandRegistryKey != null && fileExtDirHiddenFileCommandRegistryKey.GetValue("") == null)
                 {
                     StringBuilder commandRegStr = new StringBuilder();
-                    // The script path is not quoted, so a base directory that contains spaces
-                    // splits the arguments passed to start.
-                    commandRegStr.AppendFormat(@"cmd.exe /c start {0}{1}", AppDomain.CurrentDomain.BaseDirectory, TOGGLE_EXT_SCRIPT_FILE_NAME);
+                    // The script path is quoted, after an empty window title, so that start keeps a
+                    // base directory that contains spaces whole.
+                    commandRegStr.AppendFormat(@"cmd.exe /c start """" ""{0}{1}""", AppDomain.CurrentDomain.BaseDirectory, TOGGLE_EXT_SCRIPT_FILE_NAME);
 
                     fileExtDirHiddenFileCommandRegistryKey.SetValue("", commandRegStr.ToString());
                 }
@@ -257,7 +257,7 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
                 if (fileExtLibraryHiddenFileCommandRegistryKey != null && fileExtLibraryHiddenFileCommandRegistryKey.GetValue("") == null)
                 {
                     StringBuilder commandRegStr = new StringBuilder();
-                    commandRegStr.AppendFormat(@"cmd.exe /c start {0}{1}", AppDomain.CurrentDomain.BaseDirectory, TOGGLE_EXT_SCRIPT_FILE_NAME);
+                    commandRegStr.AppendFormat(@"cmd.exe /c start """" ""{0}{1}""", AppDomain.CurrentDomain.BaseDirectory, TOGGLE_EXT_SCRIPT_FILE_NAME);
 
                     fileExtLibraryHiddenFileCommandRegistryKey.SetValue("", commandRegStr.ToString());
                 }
@@ -276,7 +276,7 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
                 if (commandHiddenFileDirCommandRegistryKey != null && commandHiddenFileDirCommandRegistryKey.GetValue("") == null)
                 {
                     StringBuilder commandRegStr = new StringBuilder();
-                    commandRegStr.AppendFormat(@"cmd.exe /c start {0}{1}", AppDomain.CurrentDomain.BaseDirectory, TOGGLE_HIDDEN_SCRIPT_FILE_NAME);
+                    commandRegStr.AppendFormat(@"cmd.exe /c start """" ""{0}{1}""", AppDomain.CurrentDomain.BaseDirectory, TOGGLE_HIDDEN_SCRIPT_FILE_NAME);
 
                     commandHiddenFileDirCommandRegistryKey.SetValue("", commandRegStr.ToString());
                 }
@@ -296,7 +296,7 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
                 if (commandHiddenFileLibraryCommandRegistryKey != null && commandHiddenFileLibraryCommandRegistryKey.GetValue("") == null)
                 {
                     StringBuilder commandRegStr = new StringBuilder();
-                    commandRegStr.AppendFormat(@"cmd.exe /c start {0}{1}", AppDomain.CurrentDomain.BaseDirectory, TOGGLE_HIDDEN_SCRIPT_FILE_NAME);
+                    commandRegStr.AppendFormat(@"cmd.exe /c start """" ""{0}{1}""", AppDomain.CurrentDomain.BaseDirectory, TOGGLE_HIDDEN_SCRIPT_FILE_NAME);
                     commandHiddenFileLibraryCommandRegistryKey.SetValue("", commandRegStr.ToString());
                 }
             }
