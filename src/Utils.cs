@@ -114,9 +114,9 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo
             
             String userName = WindowsIdentity.GetCurrent().Name;
 
-            // GetParentUser can return null when no match is found, and this call would then throw
-            // a NullReferenceException.
-            if (!parentUser.Equals(userName))
+            // GetParentUser returns null when no match is found, and that is not taken as another
+            // user.
+            if (parentUser != null && !parentUser.Equals(userName))
             {
                 // A different user suggests this instance was started under other credentials, for
                 // example through runas after installation.
