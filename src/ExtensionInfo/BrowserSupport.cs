@@ -29,9 +29,9 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
                 fileExtension = string.Empty;
             }
 
-            // The %s token is replaced with the raw extension, with no URL encoding, so characters
-            // such as & or # in the input change the query string.
-            string webExtension = "http://www.file-extensions.org/search/?directsearch2=true&searchtype=2&app=fe0&searchstring=%s&lang=%l".Replace("%s", fileExtension);
+            // The %s token is replaced with the URL-encoded extension, so characters such as & or #
+            // in the input stay in the search string.
+            string webExtension = "http://www.file-extensions.org/search/?directsearch2=true&searchtype=2&app=fe0&searchstring=%s&lang=%l".Replace("%s", Uri.EscapeDataString(fileExtension));
 
             // Insert locale info
             string url = webExtension.Replace("%l", RegistryWorker.GetApplicationLocale());
