@@ -8,17 +8,26 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.Tests
     public class RegistryWorkerTests
     {
         private const string ADVANCED_KEY = @"Software\Microsoft\Windows\CurrentVersion\Explorer\Advanced";
+        private const string ASSOCIATIONS_KEY = @"Software\Microsoft\Windows\CurrentVersion\Explorer\Associations";
 
         private static string DefaultValue(string classesRootKey)
         {
             return (string)Registry.ClassesRoot.OpenSubKey(classesRootKey).GetValue("");
         }
 
+        /// <summary>
+        /// Reads a value through a key opened now: Mono drops the handles of a key that the program closes.
+        /// </summary>
+        private static object AdvancedValue(string name)
+        {
+            return Registry.CurrentUser.OpenSubKey(ADVANCED_KEY).GetValue(name);
+        }
+
         [Fact]
         public void SetRegistryWritesMenusAndAssociation()
         {
             Shell.SetLocale("fr");
-            RegistryKey associations = Registry.LocalMachine.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Associations");
+            Registry.LocalMachine.CreateSubKey(ASSOCIATIONS_KEY);
 
             new RegistryWorker().SetRegistry();
 
@@ -35,40 +44,38 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.Tests
                 Assert.Equal("Show hidden files", DefaultValue(shell + "Show/Hide Hidden Files"));
                 Assert.Equal("cmd.exe /c start \"\" \"" + baseDirectory + "Toggle_Show_Hide_Hidden_Files.vbs\"", DefaultValue(shell + @"Show/Hide Hidden Files\command"));
             }
-            Assert.Equal("http://www.file-extensions.org/search/?directsearch2=true&searchtype=2&app=fe0&searchstring=%s&lang=fr", associations.GetValue("Application"));
+            Assert.Equal("http://www.file-extensions.org/search/?directsearch2=true&searchtype=2&app=fe0&searchstring=%s&lang=fr", Registry.LocalMachine.OpenSubKey(ASSOCIATIONS_KEY).GetValue("Application"));
         }
 
         [Fact]
         public void FileExtensionToggleWritesHideFileExtAndReadsItBack()
         {
-            RegistryKey advanced = Registry.CurrentUser.CreateSubKey(ADVANCED_KEY);
-            advanced.DeleteValue("HideFileExt", false);
+            Registry.CurrentUser.CreateSubKey(ADVANCED_KEY).DeleteValue("HideFileExt", false);
             RegistryWorker registryWorker = new RegistryWorker();
             Assert.Equal(0, registryWorker.GetFileExtensionVisibility());
 
             registryWorker.SetFileExtensionVisibility(false);
-            Assert.Equal(1, advanced.GetValue("HideFileExt"));
+            Assert.Equal(1, AdvancedValue("HideFileExt"));
             Assert.Equal(1, registryWorker.GetFileExtensionVisibility());
 
             registryWorker.SetFileExtensionVisibility(true);
-            Assert.Equal(0, advanced.GetValue("HideFileExt"));
+            Assert.Equal(0, AdvancedValue("HideFileExt"));
             Assert.Equal(0, registryWorker.GetFileExtensionVisibility());
         }
 
         [Fact]
         public void HiddenFilesToggleWritesHiddenAndReadsItBack()
         {
-            RegistryKey advanced = Registry.CurrentUser.CreateSubKey(ADVANCED_KEY);
-            advanced.DeleteValue("Hidden", false);
+            Registry.CurrentUser.CreateSubKey(ADVANCED_KEY).DeleteValue("Hidden", false);
             RegistryWorker registryWorker = new RegistryWorker();
             Assert.Equal(2, registryWorker.GetHiddenFileVisibility());
 
             registryWorker.SetHiddenFilesVisibility(true);
-            Assert.Equal(1, advanced.GetValue("Hidden"));
+            Assert.Equal(1, AdvancedValue("Hidden"));
             Assert.Equal(1, registryWorker.GetHiddenFileVisibility());
 
             registryWorker.SetHiddenFilesVisibility(false);
-            Assert.Equal(2, advanced.GetValue("Hidden"));
+            Assert.Equal(2, AdvancedValue("Hidden"));
             Assert.Equal(2, registryWorker.GetHiddenFileVisibility());
         }
     }

@@ -173,6 +173,8 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
                             registryKey.SetValue("Application", registryValue);
                         }
                     }
+
+                    registryKey.Close();
                 }
             }
             catch (System.Security.SecurityException err)
@@ -205,6 +207,7 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
                 {
                     fileExtRegistryKey.SetValue("", Resource.ExplorerShellItemText);
                 }
+                fileExtRegistryKey?.Close();
 
                 // "*\shell\FileExtension\command"               
                 RegistryKey fileExtCommandRegistryKey = Registry.ClassesRoot.CreateSubKey(FILEEXTENSION_CONTEXT_MENU_COMMAND_KEY, RegistryKeyPermissionCheck.ReadWriteSubTree);
@@ -217,6 +220,7 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
 
                     fileExtCommandRegistryKey.SetValue("", commandRegStr.ToString());
                 }
+                fileExtCommandRegistryKey?.Close();
 
 
 
@@ -227,6 +231,7 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
                 {
                     fileExtDirHiddenFileRegistryKey.SetValue("", Resource.ShowFileExtCommand);
                 }
+                fileExtDirHiddenFileRegistryKey?.Close();
 
                 // Directory - File extensions - cmd script               
                 RegistryKey fileExtDirHiddenFileCommandRegistryKey = Registry.ClassesRoot.CreateSubKey(EXPlORER_DIRECTORY_HIDDENFILE_EXT_COMMAND, RegistryKeyPermissionCheck.ReadWriteSubTree);
@@ -239,6 +244,7 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
 
                     fileExtDirHiddenFileCommandRegistryKey.SetValue("", commandRegStr.ToString());
                 }
+                fileExtDirHiddenFileCommandRegistryKey?.Close();
 
 
 
@@ -251,6 +257,7 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
                 {
                     fileExtLibraryHiddenFileRegistryKey.SetValue("", Resource.ShowFileExtCommand);
                 }
+                fileExtLibraryHiddenFileRegistryKey?.Close();
 
                 // Library - File extensions - cmd script               
                 RegistryKey fileExtLibraryHiddenFileCommandRegistryKey = Registry.ClassesRoot.CreateSubKey(EXPLORER_LIBRARY_HIDDENFILE_EXT_COMMAND, RegistryKeyPermissionCheck.ReadWriteSubTree);
@@ -261,6 +268,7 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
 
                     fileExtLibraryHiddenFileCommandRegistryKey.SetValue("", commandRegStr.ToString());
                 }
+                fileExtLibraryHiddenFileCommandRegistryKey?.Close();
 
 
                 // Directory - Show hidden file                
@@ -270,6 +278,7 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
                 {
                     commandHiddenFileDirRegistryKey.SetValue("", Resource.ShowHiddenFileExtCommand);
                 }
+                commandHiddenFileDirRegistryKey?.Close();
 
                 // Directory - Show hidden file - cmd script               
                 RegistryKey commandHiddenFileDirCommandRegistryKey = Registry.ClassesRoot.CreateSubKey(EXPlORER_DIRECTORY_HIDDENFILE_COMMAND, RegistryKeyPermissionCheck.ReadWriteSubTree);
@@ -280,6 +289,7 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
 
                     commandHiddenFileDirCommandRegistryKey.SetValue("", commandRegStr.ToString());
                 }
+                commandHiddenFileDirCommandRegistryKey?.Close();
 
 
 
@@ -290,6 +300,7 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
                 {
                     commandHiddenFileLibraryRegistryKey.SetValue("", Resource.ShowHiddenFileExtCommand);
                 }
+                commandHiddenFileLibraryRegistryKey?.Close();
 
                 // Library - Show hidden file - cmd script               
                 RegistryKey commandHiddenFileLibraryCommandRegistryKey = Registry.ClassesRoot.CreateSubKey(EXPLORER_LIBRARY_HIDDENFILE_COMMAND, RegistryKeyPermissionCheck.ReadWriteSubTree);
@@ -299,6 +310,7 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
                     commandRegStr.AppendFormat(@"cmd.exe /c start """" ""{0}{1}""", AppDomain.CurrentDomain.BaseDirectory, TOGGLE_HIDDEN_SCRIPT_FILE_NAME);
                     commandHiddenFileLibraryCommandRegistryKey.SetValue("", commandRegStr.ToString());
                 }
+                commandHiddenFileLibraryCommandRegistryKey?.Close();
             }
             catch(Exception err)
             {
@@ -350,6 +362,7 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
                 if (registryKey != null)
                 {
                     locale = (string)registryKey.GetValue("Locale");
+                    registryKey.Close();
                 }
             }
             catch (Exception ex)
@@ -375,6 +388,7 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
                 {
                     // HideFileExt is 1 when extensions are hidden and 0 when they are shown.
                     visibility = (int)registryKey.GetValue("HideFileExt");
+                    registryKey.Close();
                 }
             }
             catch (Exception ex)
@@ -400,6 +414,7 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
                     // If the Hidden value is missing or is not a DWORD, the cast throws and the
                     // default of 2 is kept.
                     visibility = (int)registryKey.GetValue("Hidden");
+                    registryKey.Close();
                 }
             }
             catch(Exception ex)
@@ -425,6 +440,7 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
                     int show = visibility ? 0 : 1;
                     // SetValue with an int writes a REG_DWORD value.
                     registryKey.SetValue("HideFileExt", show);
+                    registryKey.Close();
                 }
             }
             catch (System.UnauthorizedAccessException err)
@@ -449,6 +465,7 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
                     // writes 2 (hide).
                     int show = visibility ? 1 : 2;
                     registryKey.SetValue("Hidden", show);
+                    registryKey.Close();
                 }
             }
             catch (System.UnauthorizedAccessException err)
