@@ -24,11 +24,11 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
         /// <summary>
         /// Directory file extensions and hidden files key - set context menu visibility for files and directories.
         /// </summary>
-        private const string EXPlORER_DIRECTORY_HIDDENFILE_EXT = @"Directory\Background\shell\Show/Hide Known File Extensions";
+        private const string EXPLORER_DIRECTORY_HIDDENFILE_EXT = @"Directory\Background\shell\Show/Hide Known File Extensions";
         /// <summary>
-        /// Sub key of EXPlORER_DIRECTORY_HIDDENFILE_EXT.
+        /// Sub key of EXPLORER_DIRECTORY_HIDDENFILE_EXT.
         /// </summary>        
-        private const string EXPlORER_DIRECTORY_HIDDENFILE_EXT_COMMAND = @"Directory\Background\shell\Show/Hide Known File Extensions\command";
+        private const string EXPLORER_DIRECTORY_HIDDENFILE_EXT_COMMAND = @"Directory\Background\shell\Show/Hide Known File Extensions\command";
         
         /// <summary>
         /// Library file extensions  and hidden files key - set context menu visibility for files and directories.
@@ -43,11 +43,11 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
         /// <summary>
         /// Directory  hidden files key - set context menu visibility for files and directories.
         /// </summary>
-        private const string EXPlORER_DIRECTORY_HIDDENFILE = @"Directory\Background\shell\Show/Hide Hidden Files";
+        private const string EXPLORER_DIRECTORY_HIDDENFILE = @"Directory\Background\shell\Show/Hide Hidden Files";
         /// <summary>
-        /// Sub key of EXPlORER_DIRECTORY_HIDDENFILE.
+        /// Sub key of EXPLORER_DIRECTORY_HIDDENFILE.
         /// </summary>        
-        private const string EXPlORER_DIRECTORY_HIDDENFILE_COMMAND = @"Directory\Background\shell\Show/Hide Hidden Files\command";
+        private const string EXPLORER_DIRECTORY_HIDDENFILE_COMMAND = @"Directory\Background\shell\Show/Hide Hidden Files\command";
 
         /// <summary>
         /// Library  hidden files key - set context menu visibility for files and directories.
@@ -225,7 +225,7 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
 
 
                 // Directory - File extensions                
-                RegistryKey fileExtDirHiddenFileRegistryKey = Registry.ClassesRoot.CreateSubKey(EXPlORER_DIRECTORY_HIDDENFILE_EXT, RegistryKeyPermissionCheck.ReadWriteSubTree);
+                RegistryKey fileExtDirHiddenFileRegistryKey = Registry.ClassesRoot.CreateSubKey(EXPLORER_DIRECTORY_HIDDENFILE_EXT, RegistryKeyPermissionCheck.ReadWriteSubTree);
 
                 if (fileExtDirHiddenFileRegistryKey != null && fileExtDirHiddenFileRegistryKey.GetValue("") == null)
                 {
@@ -234,7 +234,7 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
                 fileExtDirHiddenFileRegistryKey?.Close();
 
                 // Directory - File extensions - cmd script               
-                RegistryKey fileExtDirHiddenFileCommandRegistryKey = Registry.ClassesRoot.CreateSubKey(EXPlORER_DIRECTORY_HIDDENFILE_EXT_COMMAND, RegistryKeyPermissionCheck.ReadWriteSubTree);
+                RegistryKey fileExtDirHiddenFileCommandRegistryKey = Registry.ClassesRoot.CreateSubKey(EXPLORER_DIRECTORY_HIDDENFILE_EXT_COMMAND, RegistryKeyPermissionCheck.ReadWriteSubTree);
                 if (fileExtDirHiddenFileCommandRegistryKey != null && fileExtDirHiddenFileCommandRegistryKey.GetValue("") == null)
                 {
                     StringBuilder commandRegStr = new StringBuilder();
@@ -272,7 +272,7 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
 
 
                 // Directory - Show hidden file                
-                RegistryKey commandHiddenFileDirRegistryKey = Registry.ClassesRoot.CreateSubKey(EXPlORER_DIRECTORY_HIDDENFILE, RegistryKeyPermissionCheck.ReadWriteSubTree);
+                RegistryKey commandHiddenFileDirRegistryKey = Registry.ClassesRoot.CreateSubKey(EXPLORER_DIRECTORY_HIDDENFILE, RegistryKeyPermissionCheck.ReadWriteSubTree);
 
                 if (commandHiddenFileDirRegistryKey != null && commandHiddenFileDirRegistryKey.GetValue("") == null)
                 {
@@ -281,7 +281,7 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
                 commandHiddenFileDirRegistryKey?.Close();
 
                 // Directory - Show hidden file - cmd script               
-                RegistryKey commandHiddenFileDirCommandRegistryKey = Registry.ClassesRoot.CreateSubKey(EXPlORER_DIRECTORY_HIDDENFILE_COMMAND, RegistryKeyPermissionCheck.ReadWriteSubTree);
+                RegistryKey commandHiddenFileDirCommandRegistryKey = Registry.ClassesRoot.CreateSubKey(EXPLORER_DIRECTORY_HIDDENFILE_COMMAND, RegistryKeyPermissionCheck.ReadWriteSubTree);
                 if (commandHiddenFileDirCommandRegistryKey != null && commandHiddenFileDirCommandRegistryKey.GetValue("") == null)
                 {
                     StringBuilder commandRegStr = new StringBuilder();
