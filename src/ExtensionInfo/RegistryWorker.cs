@@ -115,16 +115,15 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
                 
                 try
                 {
-                    System.Type type = typeof(RegistryKey);
                     // This reads the private hkey field of RegistryKey by reflection; if the key
                     // failed to open or the field is absent, the inner catch only logs.
-                    System.Reflection.FieldInfo fieldInfo = type.GetField("hkey", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-                    System.Runtime.InteropServices.SafeHandle hKEy = (System.Runtime.InteropServices.SafeHandle)fieldInfo.GetValue(registryKey);
-                    hKEy.DangerousGetHandle();
+                    System.Reflection.FieldInfo fieldInfo = typeof(RegistryKey).GetField("hkey", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                    System.Runtime.InteropServices.SafeHandle hKey = (System.Runtime.InteropServices.SafeHandle)fieldInfo.GetValue(registryKey);
+                    hKey.DangerousGetHandle();
 
                     // Registry reflection is disabled on this key so that a 32-bit process's
                     // writes are not mirrored between the 32- and 64-bit views.
-                    RegDisableReflectionKey(hKEy.DangerousGetHandle());
+                    RegDisableReflectionKey(hKey.DangerousGetHandle());
                 }
                 catch (Exception err)
                 {
@@ -346,12 +345,11 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
 
                 try
                 {
-                    System.Type type = typeof(RegistryKey);
-                    System.Reflection.FieldInfo fieldInfo = type.GetField("hkey", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-                    System.Runtime.InteropServices.SafeHandle hKEy = (System.Runtime.InteropServices.SafeHandle)fieldInfo.GetValue(registryKey);
-                    hKEy.DangerousGetHandle();
+                    System.Reflection.FieldInfo fieldInfo = typeof(RegistryKey).GetField("hkey", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                    System.Runtime.InteropServices.SafeHandle hKey = (System.Runtime.InteropServices.SafeHandle)fieldInfo.GetValue(registryKey);
+                    hKey.DangerousGetHandle();
 
-                    RegDisableReflectionKey(hKEy.DangerousGetHandle());
+                    RegDisableReflectionKey(hKey.DangerousGetHandle());
                 }
                 catch (Exception err)
                 {
