@@ -153,9 +153,9 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
 
                         // The intl value is checked separately so that each value is rewritten
                         // only when it differs from the computed URL.
-                        string oldValue2 = (string)registryKey.GetValue("intl");
+                        string oldIntlValue = (string)registryKey.GetValue("intl");
 
-                        if (!wowRegistryValue.Equals(oldValue2))
+                        if (!wowRegistryValue.Equals(oldIntlValue))
                         {
                             // intl
                             registryKey.SetValue("intl", wowRegistryValue);
