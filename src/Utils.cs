@@ -85,9 +85,9 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo
                                     RelatedObjectQuery userQuery = new RelatedObjectQuery("associators of {Win32_LogonSession.LogonId='" + sessionResult["LogonId"] + "'}");
 
                                     userQuery.RelationshipClass = "win32_LoggedonUser";
-                                    using (var UserSearcher = new ManagementObjectSearcher(userQuery))
+                                    using (var userSearcher = new ManagementObjectSearcher(userQuery))
                                     {
-                                        foreach (ManagementObject profileRes in UserSearcher.Get())
+                                        foreach (ManagementObject profileRes in userSearcher.Get())
                                         {
                                             // This is overwritten on every match, so with several
                                             // explorer.exe processes or sessions the last one
