@@ -435,9 +435,9 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
                 {
                     // The argument means show, so it is inverted for HideFileExt: true writes 0,
                     // false writes 1.
-                    int show = visibility ? 0 : 1;
+                    int hideFileExt = visibility ? 0 : 1;
                     // SetValue with an int writes a REG_DWORD value.
-                    registryKey.SetValue("HideFileExt", show);
+                    registryKey.SetValue("HideFileExt", hideFileExt);
                     registryKey.Close();
                 }
             }
