@@ -31,7 +31,7 @@ namespace Org.Velvador.FileExtensions.ExtensionsInfo.ExtensionInfo
 
             // The %s token is replaced with the URL-encoded extension, so characters such as & or #
             // in the input stay in the search string.
-            string webExtension = "http://www.file-extensions.org/search/?directsearch2=true&searchtype=2&app=fe0&searchstring=%s&lang=%l".Replace("%s", Uri.EscapeDataString(fileExtension));
+            string webExtension = RegistryWorker.EXPLORER_ASSOCIATION_VALUE_NONXP.Replace("%s", Uri.EscapeDataString(fileExtension));
 
             // Insert locale info
             string url = webExtension.Replace("%l", RegistryWorker.GetApplicationLocale());
